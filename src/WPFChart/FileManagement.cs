@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Linq;
+
+
+namespace WPFChart
+{
+
+    /// <summary>
+    /// Writes one CSV of magnetometer samples and accelerometer offsets for every IMU slot; both
+    /// calibration procedures must report success before anything is written.
+    /// </summary>
+    class FileManagement
+    {
+
+        private StringBuilder mCsv;
+        private MagCalProcedure mMag;
+        private AccCalProcedure mAcc;
+        private SdkDataCollection mSdk;
+
+        public FileManagement(MagCalProcedure mag, AccCalProcedure acc, SdkDataCollection sdk)
+        {
+            mMag = mag;
+            mAcc = acc;
+            mSdk = sdk;
+            mCsv = new StringBuilder();
+        }
+
+        public bool Save()
+        {
+            // Returns false only when a calibration is incomplete; a cancelled dialog still
+            // returns true.
+            if (!mAcc.Succesful || !mMag.Succesful) { return false; }
+
+            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+            saveFileDialog1.Filter = "csv file (*.csv)|*.csv";
+            // With a single filter entry, index 2 is out of range and the dialog falls back to the
+            // first filter.
+            saveFileDialog1.FilterIndex = 2;
+            saveFileDialog1.RestoreDirectory = true;
+
+            using (SaveFileDialog sfd = saveFileDialog1)
+            {
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    // mCsv is never cleared, so a second save in the same session writes the
+                    // earlier table again above the new one.
+                    BuildCsv();
+                    if (sfd.FileName != null)
+                    {
+                       System.IO.File.WriteAllText(sfd.FileName, mCsv.ToString());
+                    }
+                }
+            }
+            return true;
+        }
+
+        public void BuildCsv()
+        {
+            // The culture's list separator is used so a spreadsheet in the same locale splits the
+            // columns; with ";" the decimal comma in values stays unambiguous.
+            string listSeparator = new System.Globalization.CultureInfo(System.Globalization.CultureInfo.CurrentCulture.Name).TextInfo.ListSeparator;
+
+
+            // Row count is the longest of the 48 per-axis lists, e.g. 1200, 1180 and 1190 samples
+            // give 1200 rows.
+            int lenght = 0;
+            // Assumes exactly 16 slots, matching the arrays built in MagCalProcedure.
+            for (int j = 0; j < 16; j++)
+            {
+                lenght = Math.Max(mMag.MagXDataFinal[j].Count(), lenght);
+                lenght = Math.Max(mMag.MagYDataFinal[j].Count(), lenght);
+                lenght = Math.Max(mMag.MagZDataFinal[j].Count(), lenght);
+            }
+
+
+            // Only IMU slots get columns, and the header keeps the zero-based slot index, so a
+            // sensor shown as "Sensor 3" is written as _2.
+            for (int num2 = 0; num2 < mSdk.Sensors.Count; num2++)
+            {
+                if (mSdk.Sensors[num2] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
+                {
+                    mCsv.Append("MAGX_" + num2 + listSeparator);
+                    mCsv.Append("MAGY_" + num2 + listSeparator);
+                    mCsv.Append("MAGZ_" + num2 + listSeparator);
+                    mCsv.Append("ACCOFFSETX_" + num2 + listSeparator);
+                    mCsv.Append("ACCOFFSETY_" + num2 + listSeparator);
+                    mCsv.Append("ACCOFFSETZ_" + num2 + listSeparator);
+                }
+            }
+
+            mCsv.Append(Environment.NewLine);
+            for (int h = 0; h < lenght; h++)
+            {
+
+                for (int num = 0; num < mSdk.Sensors.Count; num++)
+                {
+                    if (mSdk.Sensors[num] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
+                    {
+                        // Shorter axes are padded with 0 so every row has the same column count.
+                        if (mMag.MagXDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagXDataFinal[num][h] + listSeparator); }
+
+                        if (mMag.MagYDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagYDataFinal[num][h] + listSeparator); }
+
+                        if (mMag.MagZDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagZDataFinal[num][h] + listSeparator); }
+
+                        // Offsets are written only on the first data row; later rows carry zeros
+                        // in those columns.
+                        if (h < 1)
+                        {
+                            mCsv.Append(mAcc.AccXOffset[num] + listSeparator);
+                            mCsv.Append(mAcc.AccYOffset[num] + listSeparator);
+                            mCsv.Append(mAcc.AccZOffset[num] + listSeparator);
+                        }
+                        else
+                        {
+                            mCsv.Append(0 + listSeparator);
+                            mCsv.Append(0 + listSeparator);
+                            mCsv.Append(0 + listSeparator);
+                        }
+
+                    }
+
+
+                }
+                mCsv.Append(Environment.NewLine);
+
+            }
+        }
+
+
+    }
+}
