@@ -46,7 +46,7 @@ namespace WPFChart
             DataCollection.Connect();
 
             // IF THERE ARE NO SENSORS PRESENT
-            if (DataCollection.Sensors.Count(x => x == SdkDataCollection.SensorTypes.SENSOR_TALTAREX_IMU) == 0)
+            if (DataCollection.Sensors.Count(x => x == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU) == 0)
             {
                 MessageBox.Show("No Sensors currently paired, please pair sensors and try again.");
                 DataCollection.Disconnect();
@@ -60,7 +60,7 @@ namespace WPFChart
             // MESSAGE
             StringBuilder sb = new StringBuilder("The following sensors will be calibrated: \n");
             for (int i = 0; i < DataCollection.Sensors.Count; i++)
-                if (DataCollection.Sensors[i] == SdkDataCollection.SensorTypes.SENSOR_TALTAREX_IMU)
+                if (DataCollection.Sensors[i] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
                     sb.AppendLine("Sensor " + (i + 1));
             sb.AppendLine();
             sb.AppendLine("Please place sensors on a flat surface, then press Yes to continue");
@@ -129,7 +129,7 @@ namespace WPFChart
         private void CalculateOffsets()
         {
             for (int i = 0; i < DataCollection.Sensors.Count; i++)
-                if (DataCollection.Sensors[i] == SdkDataCollection.SensorTypes.SENSOR_TALTAREX_IMU)
+                if (DataCollection.Sensors[i] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
                 {
                     List<float> tempX; List<float> tempY; List<float> tempZ;
                     lock (DataCollection.ImAccDataSync)

@@ -187,7 +187,7 @@ namespace WPFChart
                     window.CalibrationAccuracyMsgTextBlock.Foreground = System.Windows.Media.Brushes.Red;
                     if (outliers > 0.01)
                     {
-                        scoreSpread = true;
+                        scoreOutliers = true;
                         window.OutlierMsgTextBlock.Text = "Error: outliers detected, possible RF Interference.";
                     }
                     else

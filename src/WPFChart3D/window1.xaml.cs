@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 
 namespace WPFChart3D
@@ -38,6 +39,13 @@ namespace WPFChart3D
         public int m_nScatterPlotDataNo = 5000;
         private ViewportRect m_selectRect = new ViewportRect();
         public int m_nRectModelIndex = -1;
+
+        // Page storyboards: keyed resources of their elements, which the markup compiler gives no field
+        public Storyboard AccCollectionStoryBoard { get { return (Storyboard)AccCollection.Resources["AccCollectionStoryBoard"]; } }
+        public Storyboard AccCollectionStoryBoardBack { get { return (Storyboard)AccCollection.Resources["AccCollectionStoryBoardBack"]; } }
+        public Storyboard MagCollectionStoryboard { get { return (Storyboard)MagCollection.Resources["MagCollectionStoryboard"]; } }
+        public Storyboard MagCollectionStoryboardBack { get { return (Storyboard)MagCollection.Resources["MagCollectionStoryboardBack"]; } }
+        public Storyboard canvasOn3DStoryboard { get { return (Storyboard)canvasOn3D.Resources["canvasOn3DStoryboard"]; } }
 
         // Timer that feeds the live mag data into the 3D plot
         private System.Windows.Threading.DispatcherTimer dispatcherTimer = new System.Windows.Threading.DispatcherTimer();
