@@ -43,7 +43,16 @@ namespace WPFChart
             {
                 window.statBar.Visibility = Visibility.Hidden;
             }));
-            DataCollection.Connect();
+            // A failed Connect has told the user why and leaves no sensor list; go back as on a No.
+            if (DataCollection.Connect() == SdkDataCollection.ConnectionStatus.DISCONNECTED)
+            {
+                window.Dispatcher.Invoke((Action)(() =>
+                {
+                    window.AccCollection.BeginStoryboard(window.AccCollectionStoryBoardBack);
+                    window.AccCollection.BeginStoryboard(window.canvasOn3DStoryboard);
+                }));
+                return;
+            }
 
             // IF THERE ARE NO SENSORS PRESENT
             if (DataCollection.Sensors.Count(x => x == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU) == 0)

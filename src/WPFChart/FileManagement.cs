@@ -45,8 +45,6 @@ namespace WPFChart
             {
                 if (sfd.ShowDialog() == DialogResult.OK)
                 {
-                    // mCsv is never cleared, so a second save in the same session writes the
-                    // earlier table again above the new one.
                     BuildCsv();
                     if (sfd.FileName != null)
                     {
@@ -59,6 +57,8 @@ namespace WPFChart
 
         public void BuildCsv()
         {
+            // Each build starts from an empty table, so a second save writes one table, not two.
+            mCsv.Clear();
             // The culture's list separator is used so a spreadsheet in the same locale splits the
             // columns; with ";" the decimal comma in values stays unambiguous.
             string listSeparator = new System.Globalization.CultureInfo(System.Globalization.CultureInfo.CurrentCulture.Name).TextInfo.ListSeparator;

@@ -59,7 +59,13 @@ namespace WPFChart
         public void RunCalibration(Window1 window)
         {
             Connection = DataCollection.Connect();
-            // Connect fills Sensors with 16 entries when it succeeds.
+            // Connect fills Sensors with 16 entries when it succeeds; when it fails it has told the
+            // user why, and the view goes back as on a cancel.
+            if (Connection == SdkDataCollection.ConnectionStatus.DISCONNECTED)
+            {
+                window.Dispatcher.Invoke(new MethodInvoker(() => { window.MagCollection.BeginStoryboard(window.MagCollectionStoryboardBack); window.MagCollection.BeginStoryboard(window.canvasOn3DStoryboard); }));
+                return;
+            }
             if (DataCollection.Sensors.Count(x => x == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU) == 0 )
             {
                 MessageBox.Show("No Sensors currently paired, please pair sensors and try again.");

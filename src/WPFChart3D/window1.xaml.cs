@@ -441,6 +441,8 @@ namespace WPFChart3D
             CollectionComplete.Visibility = Visibility.Hidden;
             CollectionCompleteImage.Source = new System.Windows.Media.Imaging.BitmapImage(
                 new Uri("pack://application:,,,/WPFChart;component/Resources/magCal.png"));
+            // Finishing a session on the accelerometer step hides the image; each step shows it again.
+            CollectionCompleteImage.Visibility = Visibility.Visible;
             statBar.Visibility = Visibility.Collapsed;
 
 
@@ -466,6 +468,8 @@ namespace WPFChart3D
             CollectionComplete.Visibility = Visibility.Hidden;
             CollectionCompleteImage.Source = new System.Windows.Media.Imaging.BitmapImage(
                 new Uri("pack://application:,,,/WPFChart;component/Resources/accCal.png"));
+            // Finishing a session on the accelerometer step hides the image; each step shows it again.
+            CollectionCompleteImage.Visibility = Visibility.Visible;
             statBar.Visibility = Visibility.Collapsed;
 
         }
