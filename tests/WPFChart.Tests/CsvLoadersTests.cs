@@ -22,7 +22,7 @@ namespace WPFChart.Tests
             return path;
         }
 
-        private static bool Load(string path, out List<double>[] magx, out List<double>[] magy, out List<double>[] magz, out double[] accx, out double[] accy, out double[] accz)
+        internal static bool Load(string path, out List<double>[] magx, out List<double>[] magy, out List<double>[] magz, out double[] accx, out double[] accy, out double[] accz)
         {
             magx = Enumerable.Range(0, 16).Select(i => new List<double>()).ToArray();
             magy = Enumerable.Range(0, 16).Select(i => new List<double>()).ToArray();

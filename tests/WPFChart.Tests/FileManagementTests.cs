@@ -42,11 +42,7 @@ namespace WPFChart.Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, typeof(FileManagement).GetField("mCsv", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fileManager).ToString());
 
-            List<double>[] magx = Enumerable.Range(0, 16).Select(i => new List<double>()).ToArray();
-            List<double>[] magy = Enumerable.Range(0, 16).Select(i => new List<double>()).ToArray();
-            List<double>[] magz = Enumerable.Range(0, 16).Select(i => new List<double>()).ToArray();
-            double[] accx = new double[16], accy = new double[16], accz = new double[16];
-            Assert.True(CsvLoaders.LoadCalCsv(path, ref magx, ref magy, ref magz, ref accx, ref accy, ref accz));
+            Assert.True(CsvLoadersTests.Load(path, out var magx, out _, out var magz, out var accx, out _, out _));
             Assert.Equal(new[] { 1.5, 2 }, magx[2]);
             Assert.Equal(new double[] { 5, 0 }, magz[2]);
             Assert.Equal(0.25, accx[2]);
