@@ -372,8 +372,13 @@ namespace WPFChart3D
                 // Creates a new file management object with the mag cal prodecure, acc cal procedure, and sdk data collection being passed in                    
                 WPFChart.FileManagement fileManager = new WPFChart.FileManagement(MagCal, AccCal, SdkCollection);
 
-                //Saves the file
-                fileManager.Save();
+                //Saves the file; false means a calibration was started again and not finished,
+                //so the session's count still says complete but nothing was written
+                if (!fileManager.Save())
+                {
+                    System.Windows.Forms.MessageBox.Show("Error: Session not yet complete...");
+                    return;
+                }
 
                 //Pops up a message telling the user that the save successfully happened
                 System.Windows.Forms.MessageBox.Show("Save successful");
