@@ -122,11 +122,11 @@ namespace WPFChart
 
                     Stopwatch timeWatch = new Stopwatch();
                     timeWatch.Start();
-                    // Recording lasts 20 seconds; progress updates once per second, e.g. 7000 ms
-                    // gives 35 %.
-                    while (timeWatch.ElapsedMilliseconds < 20000)
+                    // Recording lasts CalibrationSeconds (20 s); progress updates once per second,
+                    // e.g. 7000 ms gives 35 %.
+                    while (timeWatch.ElapsedMilliseconds < DataComms.CalibrationSeconds * 1000)
                     {
-                        double progressValue = ((timeWatch.ElapsedMilliseconds / (double)1000) / 20d) * 100d;
+                        double progressValue = ((timeWatch.ElapsedMilliseconds / 1000.0) / DataComms.CalibrationSeconds) * 100;
                         window.Dispatcher.Invoke(new MethodInvoker(() => { window.ProgressBarMain.Value = (int)progressValue; }));
                         Thread.Sleep(1000);
                     }

@@ -109,7 +109,7 @@ namespace WPFChart
             try
             {
                 // Build the connections, open readers/writers
-                mCommandSocket = new TcpClient(mServerUrl, 50040);
+                mCommandSocket = new TcpClient(mServerUrl, DataComms.CommandPort);
                 // Port 50040 carries ASCII commands and replies.
                 mCommandStream = mCommandSocket.GetStream();
                 mCommandReader = new StreamReader(mCommandStream, System.Text.Encoding.ASCII);
@@ -191,11 +191,11 @@ namespace WPFChart
 
             // Establish data connections
             // If we can connect, launch a new thread/worker function depending on sensor type
-            mEmgSocket = new TcpClient(mServerUrl, 50041);
-            mAccSocket = new TcpClient(mServerUrl, 50042);
+            mEmgSocket = new TcpClient(mServerUrl, DataComms.EmgPort);
+            mAccSocket = new TcpClient(mServerUrl, DataComms.AccPort);
 
-            mImuEmgSocket = new TcpClient(mServerUrl, 50043); 
-            mImuAuxSocket = new TcpClient(mServerUrl, 50044);
+            mImuEmgSocket = new TcpClient(mServerUrl, DataComms.ImuEmgDataPort); 
+            mImuAuxSocket = new TcpClient(mServerUrl, DataComms.ImuAuxDataPort);
 
             // Open streams for reading EMG and ACC data
             mEmgStream = mEmgSocket.GetStream();
