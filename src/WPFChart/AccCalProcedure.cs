@@ -149,23 +149,23 @@ namespace WPFChart
                     }
                     // Trims about 5% from each end. With 1000 samples, the 900 from index 50 to
                     // 949 are kept.
-                    int temp1 = (int)(tempX.Count * 0.1f);
-                    int temp2 = (int)(tempY.Count * 0.1f);
-                    int temp3 = (int)(tempZ.Count * 0.1f);
+                    int trimmedX = (int)(tempX.Count * 0.1f);
+                    int trimmedY = (int)(tempY.Count * 0.1f);
+                    int trimmedZ = (int)(tempZ.Count * 0.1f);
 
-                    float[] tempArray1 = new float[(int)(tempX.Count * 0.9f)];
-                    float[] tempArray2 = new float[(int)(tempY.Count * 0.9f)];
-                    float[] tempArray3 = new float[(int)(tempZ.Count * 0.9f)];
+                    float[] keptX = new float[(int)(tempX.Count * 0.9f)];
+                    float[] keptY = new float[(int)(tempY.Count * 0.9f)];
+                    float[] keptZ = new float[(int)(tempZ.Count * 0.9f)];
 
-                    Array.Copy(tempX.ToArray(), temp1 / 2, tempArray1, 0, tempArray1.Length);
-                    Array.Copy(tempY.ToArray(), temp2 / 2, tempArray2, 0, tempArray2.Length);
-                    Array.Copy(tempZ.ToArray(), temp3 / 2, tempArray3, 0, tempArray3.Length);
+                    Array.Copy(tempX.ToArray(), trimmedX / 2, keptX, 0, keptX.Length);
+                    Array.Copy(tempY.ToArray(), trimmedY / 2, keptY, 0, keptY.Length);
+                    Array.Copy(tempZ.ToArray(), trimmedZ / 2, keptZ, 0, keptZ.Length);
 
                     // The offset is the midpoint of the range, not the mean: min -0.2 and max 0.4
                     // give 0.1. With fewer than two samples the array is empty and Max throws.
-                    AccXOffset[i] = (tempArray1.Max() + tempArray1.Min()) / 2;
-                    AccYOffset[i] = (tempArray2.Max() + tempArray2.Min()) / 2;
-                    AccZOffset[i] = (tempArray3.Max() + tempArray3.Min()) / 2;
+                    AccXOffset[i] = (keptX.Max() + keptX.Min()) / 2;
+                    AccYOffset[i] = (keptY.Max() + keptY.Min()) / 2;
+                    AccZOffset[i] = (keptZ.Max() + keptZ.Min()) / 2;
                 }
         }
 

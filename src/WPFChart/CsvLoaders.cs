@@ -20,8 +20,8 @@ namespace WPFChart
         {
             // The separator and double.Parse both follow the current culture, e.g. ';' where the
             // decimal mark is a comma.
-            CultureInfo dc = new CultureInfo(CultureInfo.CurrentCulture.Name);
-            String separator = dc.TextInfo.ListSeparator;
+            CultureInfo culture = new CultureInfo(CultureInfo.CurrentCulture.Name);
+            String separator = culture.TextInfo.ListSeparator;
             List<int> sensorIndices = new List<int>();
             try
             {
@@ -35,28 +35,28 @@ namespace WPFChart
                         // Names look like prefix_N, where N is the sensor number. A name without
                         // '_' throws. Only a strictly larger N is added, so the six columns of one
                         // sensor add it once, and headers must rise in sensor order.
-                        int stemp = int.Parse(s.Split('_')[1]); // keep only numbers, there are empty sensors that appear normally
-                        if (stemp > max)
+                        int sensorNumber = int.Parse(s.Split('_')[1]); // keep only numbers, there are empty sensors that appear normally
+                        if (sensorNumber > max)
                         {
-                            max = stemp;
+                            max = sensorNumber;
                             sensorIndices.Add(max);
                         }
                     }
                 }
                 lines.RemoveAt(0); // remove header
 
-                string[] temp = lines[0].Split(separator.ToCharArray());
+                string[] firstRow = lines[0].Split(separator.ToCharArray());
                 // Only the first data row supplies accelerometer values. Later rows add only
                 // magnetometer samples. Empty cells read as 0.
-                for (int i = 0; i < (temp.Length / 6); i++) // first row
+                for (int i = 0; i < (firstRow.Length / 6); i++) // first row
                 {
-                    accx[sensorIndices[i]] = double.Parse(temp[i * 6 + 3].IsEmpty() ? "0" : temp[i * 6 + 3]); // sensor column index
-                    accy[sensorIndices[i]] = double.Parse(temp[i * 6 + 4].IsEmpty() ? "0" : temp[i * 6 + 4]); // sensor column index
-                    accz[sensorIndices[i]] = double.Parse(temp[i * 6 + 5].IsEmpty() ? "0" : temp[i * 6 + 5]); // sensor column index
+                    accx[sensorIndices[i]] = double.Parse(firstRow[i * 6 + 3].IsEmpty() ? "0" : firstRow[i * 6 + 3]); // sensor column index
+                    accy[sensorIndices[i]] = double.Parse(firstRow[i * 6 + 4].IsEmpty() ? "0" : firstRow[i * 6 + 4]); // sensor column index
+                    accz[sensorIndices[i]] = double.Parse(firstRow[i * 6 + 5].IsEmpty() ? "0" : firstRow[i * 6 + 5]); // sensor column index
 
-                    magx[sensorIndices[i]].Add( double.Parse(temp[i * 6].IsEmpty() ? "0" : temp[i * 6])); // sensor column index
-                    magy[sensorIndices[i]].Add(double.Parse(temp[i * 6+1].IsEmpty() ? "0" : temp[i * 6+1])); // sensor column index
-                    magz[sensorIndices[i]].Add(double.Parse(temp[i * 6+2].IsEmpty() ? "0" : temp[i * 6+2])); // sensor column index
+                    magx[sensorIndices[i]].Add( double.Parse(firstRow[i * 6].IsEmpty() ? "0" : firstRow[i * 6])); // sensor column index
+                    magy[sensorIndices[i]].Add(double.Parse(firstRow[i * 6+1].IsEmpty() ? "0" : firstRow[i * 6+1])); // sensor column index
+                    magz[sensorIndices[i]].Add(double.Parse(firstRow[i * 6+2].IsEmpty() ? "0" : firstRow[i * 6+2])); // sensor column index
                 }
                 lines.RemoveAt(0); // remove first row
 

@@ -66,56 +66,56 @@ namespace WPFChart
 
             // Row count is the longest of the 48 per-axis lists, e.g. 1200, 1180 and 1190 samples
             // give 1200 rows.
-            int lenght = 0;
+            int rowCount = 0;
             // Assumes exactly 16 slots, matching the arrays built in MagCalProcedure.
             for (int j = 0; j < 16; j++)
             {
-                lenght = Math.Max(mMag.MagXDataFinal[j].Count(), lenght);
-                lenght = Math.Max(mMag.MagYDataFinal[j].Count(), lenght);
-                lenght = Math.Max(mMag.MagZDataFinal[j].Count(), lenght);
+                rowCount = Math.Max(mMag.MagXDataFinal[j].Count(), rowCount);
+                rowCount = Math.Max(mMag.MagYDataFinal[j].Count(), rowCount);
+                rowCount = Math.Max(mMag.MagZDataFinal[j].Count(), rowCount);
             }
 
 
             // Only IMU slots get columns, and the header keeps the zero-based slot index, so a
             // sensor shown as "Sensor 3" is written as _2.
-            for (int num2 = 0; num2 < mSdk.Sensors.Count; num2++)
+            for (int slot = 0; slot < mSdk.Sensors.Count; slot++)
             {
-                if (mSdk.Sensors[num2] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
+                if (mSdk.Sensors[slot] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
                 {
-                    mCsv.Append("MAGX_" + num2 + listSeparator);
-                    mCsv.Append("MAGY_" + num2 + listSeparator);
-                    mCsv.Append("MAGZ_" + num2 + listSeparator);
-                    mCsv.Append("ACCOFFSETX_" + num2 + listSeparator);
-                    mCsv.Append("ACCOFFSETY_" + num2 + listSeparator);
-                    mCsv.Append("ACCOFFSETZ_" + num2 + listSeparator);
+                    mCsv.Append("MAGX_" + slot + listSeparator);
+                    mCsv.Append("MAGY_" + slot + listSeparator);
+                    mCsv.Append("MAGZ_" + slot + listSeparator);
+                    mCsv.Append("ACCOFFSETX_" + slot + listSeparator);
+                    mCsv.Append("ACCOFFSETY_" + slot + listSeparator);
+                    mCsv.Append("ACCOFFSETZ_" + slot + listSeparator);
                 }
             }
 
             mCsv.Append(Environment.NewLine);
-            for (int h = 0; h < lenght; h++)
+            for (int h = 0; h < rowCount; h++)
             {
 
-                for (int num = 0; num < mSdk.Sensors.Count; num++)
+                for (int slot = 0; slot < mSdk.Sensors.Count; slot++)
                 {
-                    if (mSdk.Sensors[num] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
+                    if (mSdk.Sensors[slot] == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU)
                     {
                         // Shorter axes are padded with 0 so every row has the same column count.
-                        if (mMag.MagXDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
-                        else { mCsv.Append(mMag.MagXDataFinal[num][h] + listSeparator); }
+                        if (mMag.MagXDataFinal[slot].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagXDataFinal[slot][h] + listSeparator); }
 
-                        if (mMag.MagYDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
-                        else { mCsv.Append(mMag.MagYDataFinal[num][h] + listSeparator); }
+                        if (mMag.MagYDataFinal[slot].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagYDataFinal[slot][h] + listSeparator); }
 
-                        if (mMag.MagZDataFinal[num].Count() <= h) { mCsv.Append(0 + listSeparator); }
-                        else { mCsv.Append(mMag.MagZDataFinal[num][h] + listSeparator); }
+                        if (mMag.MagZDataFinal[slot].Count() <= h) { mCsv.Append(0 + listSeparator); }
+                        else { mCsv.Append(mMag.MagZDataFinal[slot][h] + listSeparator); }
 
                         // Offsets are written only on the first data row; later rows carry zeros
                         // in those columns.
                         if (h < 1)
                         {
-                            mCsv.Append(mAcc.AccXOffset[num] + listSeparator);
-                            mCsv.Append(mAcc.AccYOffset[num] + listSeparator);
-                            mCsv.Append(mAcc.AccZOffset[num] + listSeparator);
+                            mCsv.Append(mAcc.AccXOffset[slot] + listSeparator);
+                            mCsv.Append(mAcc.AccYOffset[slot] + listSeparator);
+                            mCsv.Append(mAcc.AccZOffset[slot] + listSeparator);
                         }
                         else
                         {

@@ -93,7 +93,7 @@ namespace WPFChart
                 return;
             }
 
-            int num2 = DataCollection.Sensors.Count((SdkDataCollection.SensorTypes t) => t == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU);
+            int imuCount = DataCollection.Sensors.Count(t => t == SdkDataCollection.SensorTypes.SENSOR_TRIGNO_IMU);
             int calibratedSensors = 0;
             for (int j = 0; j < DataCollection.Sensors.Count; j++)
             {
@@ -151,7 +151,7 @@ namespace WPFChart
                     calibratedSensors++;
                     // Success is reached when the count equals the number of IMUs, even if the
                     // user then chooses to redo the last one.
-                    if (calibratedSensors == num2) { Succesful = true; }
+                    if (calibratedSensors == imuCount) { Succesful = true; }
                     // Blocks this thread until the user picks continue or redo.
                     WaitForInput();
 
