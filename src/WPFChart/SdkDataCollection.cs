@@ -71,7 +71,7 @@ namespace WPFChart
 
 
         public object ImAccDataSync = new object();
-        public object ImGyrogDataSync = new object();
+        public object ImGyroDataSync = new object();
         public object ImMagDataSync = new object();
 
 
@@ -335,7 +335,7 @@ namespace WPFChart
                             ImuAccYData[i].Add(br.ReadSingle());
                             ImuAccZData[i].Add(br.ReadSingle());
                         }
-                        lock (ImGyrogDataSync)
+                        lock (ImGyroDataSync)
                         {
                             GyroXData[i].Add(br.ReadSingle());
                             GyroYData[i].Add(br.ReadSingle());
