@@ -88,7 +88,7 @@ namespace WPFChart
             if (DialogResult.Cancel == MessageBox.Show(sb.ToString(), "Confirm Sensor List", MessageBoxButtons.OKCancel))
             {              
                 DataCollection.Disconnect();
-                window.Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => { window.MagCollection.BeginStoryboard(window.MagCollectionStoryboardBack); window.MagCollection.BeginStoryboard(window.canvasOn3DStoryboard); }));
+                window.Dispatcher.Invoke(new MethodInvoker(() => { window.MagCollection.BeginStoryboard(window.MagCollectionStoryboardBack); window.MagCollection.BeginStoryboard(window.canvasOn3DStoryboard); }));
                 Succesful = false;
                 return;
             }
@@ -175,7 +175,7 @@ namespace WPFChart
 
             window.Dispatcher.Invoke(new MethodInvoker(() =>
             {
-                window.CalibrationAccuracyMsgTextBlock.Text = " = " + string.Format("{0:00.0}", (double)fitGoodness) + " % ";
+                window.CalibrationAccuracyMsgTextBlock.Text = " = " + string.Format("{0:00.0}", fitGoodness) + " % ";
                 if (outliers > 0.01)
                 {
                     window.OutlierMsgTextBlock.Text = "Warning: outliers detected, possible RF Interference.";

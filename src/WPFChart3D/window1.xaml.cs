@@ -102,8 +102,6 @@ namespace WPFChart3D
             mProjectionVals[1].Add(yVal);
             mProjectionVals[2].Add(zVal);
 
-            Random randomGen = new Random();
-
             //Creates a new collection of meshes
             ArrayList meshes;
 
@@ -118,9 +116,6 @@ namespace WPFChart3D
             vertex.y = yVal;
             vertex.z = zVal;
             vertex.shape = 4;
-            int r = randomGen.Next(256);
-            int g = randomGen.Next(256);
-            int b = randomGen.Next(256);
             vertex.color = Colors.OrangeRed;
 
             // Puts the vertex into the 3D model
@@ -340,9 +335,9 @@ namespace WPFChart3D
                     // Only the newest sample is plotted each tick. Samples that arrive between
                     // ticks are not drawn, so the plot thins out fast data instead of replaying
                     // it.
-                    double x = SdkCollection.MagXData[MagCal.SensorNumber].Last(); ;
-                    double y = SdkCollection.MagYData[MagCal.SensorNumber].Last(); ;
-                    double z = SdkCollection.MagZData[MagCal.SensorNumber].Last(); ;
+                    double x = SdkCollection.MagXData[MagCal.SensorNumber].Last();
+                    double y = SdkCollection.MagYData[MagCal.SensorNumber].Last();
+                    double z = SdkCollection.MagZData[MagCal.SensorNumber].Last();
                     AddToMagScatterPlot((float)x, (float)y, (float)z);
                     mSampleNum++;
                 }
