@@ -142,11 +142,11 @@ namespace WPFChart
                     }
                     lock (PlotStatus) { mOn = false; }
 
-                    MagCalibration config = new MagCalibration(MagXDataFinal[SensorNumber].ToArray(), MagYDataFinal[SensorNumber].ToArray(), MagZDataFinal[SensorNumber].ToArray());
-                    double goodness = config.GetFitGoodness();
-                    double std = config.GetDataSpread();
-                    double outliers = config.SpikeDetector();
-                    config.DetectOutliers();
+                    MagCalibration calibration = new MagCalibration(MagXDataFinal[SensorNumber].ToArray(), MagYDataFinal[SensorNumber].ToArray(), MagZDataFinal[SensorNumber].ToArray());
+                    double goodness = calibration.GetFitGoodness();
+                    double std = calibration.GetDataSpread();
+                    double outliers = calibration.SpikeDetector();
+                    calibration.DetectOutliers();
                     AnalyzeResults(goodness, outliers, std, window);
                     calibratedSensors++;
                     // Success is reached when the count equals the number of IMUs, even if the
