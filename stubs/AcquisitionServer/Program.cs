@@ -1,6 +1,6 @@
 // Stand-in for the base station's acquisition server, which comes with the sensor hardware and
 // can't be had here. It answers the command port as SdkDataCollection expects and streams made-up
-// IMU frames, so that the calibration jobs run without the hardware.
+// IMU frames, so that both calibrations run without the hardware.
 // Usage: dotnet run --project stubs/AcquisitionServer -- [one type letter per slot, e.g. L L D]
 // ('L' is the IMU; with no arguments slots 1 and 2 hold IMU sensors.)
 using System;
