@@ -43,7 +43,7 @@ namespace WPFChart
             {
                 window.statBar.Visibility = Visibility.Hidden;
             }));
-            // A failed Connect has told the user why and leaves no sensor list; go back as on a No.
+            // After a failed Connect the sensor list can't be trusted; go back as on a No.
             if (DataCollection.Connect() == SdkDataCollection.ConnectionStatus.DISCONNECTED)
             {
                 window.Dispatcher.Invoke((Action)(() =>

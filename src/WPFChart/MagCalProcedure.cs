@@ -59,8 +59,8 @@ namespace WPFChart
         public void RunCalibration(Window1 window)
         {
             Connection = DataCollection.Connect();
-            // Connect fills Sensors with 16 entries when it succeeds; when it fails it has told the
-            // user why, and the view goes back as on a cancel.
+            // Connect fills Sensors with 16 entries when it succeeds; when it fails the view goes
+            // back as on a cancel.
             if (Connection == SdkDataCollection.ConnectionStatus.DISCONNECTED)
             {
                 window.Dispatcher.Invoke(new MethodInvoker(() => { window.MagCollection.BeginStoryboard(window.MagCollectionStoryboardBack); window.MagCollection.BeginStoryboard(window.canvasOn3DStoryboard); }));
