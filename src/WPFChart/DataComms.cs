@@ -1,7 +1,6 @@
 using System.Net.Sockets;
 using System.IO;
 using System.Windows;
-using WPFChart;
 
 
 namespace WPFChart

@@ -222,7 +222,7 @@ namespace WPFChart
             mImuEmgThread.Start();
             mImuAuxThread.Start();
 
-            string rate = DataComms.SendCommand(mConnected, "RATE?", mCommandWriter, mCommandReader);
+            DataComms.SendCommand(mConnected, "RATE?", mCommandWriter, mCommandReader);
             // If the start command didn't flow back with OK, there is a problem
             if (!DataComms.SendCommand(mConnected, "START", mCommandWriter, mCommandReader).StartsWith("OK"))
             {
