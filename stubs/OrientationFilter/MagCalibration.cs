@@ -69,8 +69,8 @@ namespace OrientationFilter
         }
 
         /// <summary>
-        /// Drops the samples farther from the fitted sphere than three times the RMS, so that the
-        /// fit is made again on the rest.
+        /// Drops the samples farther from the fitted sphere than three times the RMS, so that a
+        /// later fit is made on the rest.
         /// </summary>
         public void DetectOutliers()
         {
@@ -80,7 +80,6 @@ namespace OrientationFilter
             mX = kept.Select(i => mX[i]).ToArray();
             mY = kept.Select(i => mY[i]).ToArray();
             mZ = kept.Select(i => mZ[i]).ToArray();
-            FitSphere();
         }
 
         // Least squares on x^2 + y^2 + z^2 = 2ax + 2by + 2cz + d, whose sphere has centre (a, b, c)
